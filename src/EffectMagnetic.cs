@@ -1,0 +1,59 @@
+using UnityEngine;
+
+[AddComponentMenu("Tank/Effect/EffectMagnetic")]
+public class EffectMagnetic : EffectItemBase {
+	
+	private MeshFilter _meshFilter;
+	
+	/// <summary>
+	/// Fills the distance to the target with copies of this mesh laid along local -x, each
+	/// stretched so the row ends exactly at the target.
+	/// </summary>
+	public override void OnInit() {
+		EffectController eff = GetCurEffectController();
+		if(eff) {
+			Vector3 effTarPos = eff.GetEffectTargetPos();
+			_meshFilter = GetComponent<MeshFilter>();
+			//tiling UV
+			if(_meshFilter) {
+				Vector3 meshSize = Vector3.Scale(_meshFilter.mesh.bounds.size,transform.localScale);
+				float dis = Vector3.Distance( effTarPos,eff.transform.position);
+				// Divided by 2, so each piece ends up about twice the mesh width. Example:
+				// distance 10, width 1 gives 5 pieces, and each is scaled by 10/5 = 2 in x.
+				int instCount = (int)(dis/ meshSize.x /2);
+				// Keeps at least one piece when the target is closer than two mesh widths; this
+				// piece is then stretched or shrunk on its own.
+				instCount = Mathf.Clamp(instCount,1,instCount);
+				float finalDis = meshSize.x*instCount;
+				//重新计算比例
+				float newScale = dis/finalDis;
+				Vector3 lastOrgLocalScale = this.transform.localScale;
+				lastOrgLocalScale.x*= newScale;
+				transform.localScale = lastOrgLocalScale;
+				//复制出instCount个
+				for(int i=1 ;i<instCount;i++) {
+					Vector3 newPos = this.transform.localPosition + Vector3.left * meshSize.x * i  * newScale;
+					GameObject newInst = Instantiate(this.gameObject) as GameObject;
+					EffectMagnetic newMagEff = newInst.GetComponent<EffectMagnetic>();
+					//newInst 中不再响应EffectMagnetic
+					DestroyImmediate(newMagEff);
+					newInst.transform.parent = this.transform.parent;
+					newInst.name = this.transform.name + "_copy" + i;
+					newInst.transform.localPosition = newPos;
+					newInst.transform.localScale = lastOrgLocalScale;
+					newInst.transform.localRotation = this.transform.localRotation;
+				}
+				
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Frees the per-object mesh made when .mesh was read.
+	/// </summary>
+	void OnDestroy() {
+		if(_meshFilter) {
+			Destroy(_meshFilter.mesh);
+		}
+	}
+}
