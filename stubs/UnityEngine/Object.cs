@@ -27,26 +27,18 @@ namespace UnityEngine {
 
 		/// <summary>
 		/// Clones a GameObject with its children and components at the original's world pose. The
-		/// engine's own components are copied whole, scripts by their public fields; references to
-		/// objects inside the clone are pointed at their copies. A prefab (an inactive root) gives an
-		/// active copy.
+		/// engine's own components are copied whole, scripts by their public fields. A prefab (an
+		/// inactive root) gives an active copy.
 		/// </summary>
 		public static Object Instantiate(Object original) {
 			GameObject go = (GameObject)original;
-			Dictionary<Object,Object> map = new Dictionary<Object,Object>();
-			GameObject clone = cloneTree(go, map);
-			foreach(KeyValuePair<Object,Object> pair in map) {
-				if(pair.Key is Transform || pair.Key is GameObject)
-					continue;
+			Dictionary<Component,Component> copies = new Dictionary<Component,Component>();
+			GameObject clone = cloneTree(go, copies);
+			foreach(KeyValuePair<Component,Component> pair in copies) {
 				for(Type t = pair.Key.GetType(); t != typeof(Component); t = t.BaseType) {
 					foreach(FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if(f.IsPublic || t.Assembly == typeof(Object).Assembly) {
-							object value = f.GetValue(pair.Key);
-							Object mapped;
-							if(value is Object && map.TryGetValue((Object)value, out mapped))
-								value = mapped;
-							f.SetValue(pair.Value, value);
-						}
+						if(f.IsPublic || t.Assembly == typeof(Object).Assembly)
+							f.SetValue(pair.Value, f.GetValue(pair.Key));
 					}
 				}
 			}
@@ -59,17 +51,15 @@ namespace UnityEngine {
 			return clone;
 		}
 
-		static GameObject cloneTree(GameObject go, Dictionary<Object,Object> map) {
+		static GameObject cloneTree(GameObject go, Dictionary<Component,Component> copies) {
 			GameObject clone = new GameObject(go.name);
 			clone.SetActive(go.activeSelf);
-			map[go] = clone;
-			map[go.transform] = clone.transform;
 			foreach(Component c in go.components) {
 				if(!(c is Transform))
-					map[c] = clone.addComponent(c.GetType(), false);
+					copies[c] = clone.addComponent(c.GetType(), false);
 			}
 			foreach(Transform child in go.transform) {
-				Transform t = cloneTree(child.gameObject, map).transform;
+				Transform t = cloneTree(child.gameObject, copies).transform;
 				t.setParent(clone.transform);
 				t.localPosition = child.localPosition;
 				t.localRotation = child.localRotation;
