@@ -14,7 +14,7 @@ public static class Program {
 		System.Console.WriteLine(string.Format("{0,5:F2}s  {1}", frame * Time.fixedDeltaTime, line));
 	}
 
-	//owner: once it is destroyed the line is no longer watched
+	//once the owner is destroyed the line is no longer watched
 	static void Watch(string label, GameObject owner, System.Func<object> value) {
 		labels.Add(label);
 		owners.Add(owner);
@@ -24,7 +24,7 @@ public static class Program {
 
 	static void Report() {
 		for(int i = 0; i < labels.Count; i++) {
-			if(owners[i] == null && (object)owners[i] != null)
+			if(!owners[i])
 				continue;
 			string value = values[i]().ToString();
 			if(value != last[i])
@@ -56,11 +56,11 @@ public static class Program {
 		T item = go.AddComponent<T>();
 		item.EffOnHitPref = hitPref;
 		Vector3 up = item.transform.up;
-		Watch(go.name, null, () => {
+		Watch(go.name, level, () => {
 			if(!item)
 				return "removed";
 			float angle = System.MathF.Acos(System.Math.Clamp(Vector3.Dot(up, item.transform.up), -1f, 1f)) * 180 / System.MathF.PI;
-			return angle < 1 ? "standing, up " + up : angle > 89.9f ? "lying flat, up " + item.transform.up : "falling";
+			return angle < 1 ? "standing, up " + up : angle > 89.9f ? "lying, tipped " + System.Math.Round(angle) + "°, up " + item.transform.up : "falling";
 		});
 	}
 
@@ -76,7 +76,6 @@ public static class Program {
 		MapEffBase.OnMapItemCollisionEnter = (item, c) => Say(item.name + ": collision enter with " + c.collider.name);
 		MapEffBase.OnMapItemCollisionStay = (item, c) => stays++;
 		MapEffBase.OnMapItemCollisionExit = (item, c) => Say(item.name + ": collision exit after " + stays + " stays");
-		System.Action<EffectController> recycle = e => Say("recycle callback: " + e.name);
 
 		//被播放和停止的第二个特效
 		EffectController sub = Add<EffectController>(null, "SubEffect");
@@ -84,11 +83,7 @@ public static class Program {
 		sub.IsAutoDestroy = false;
 		ParticleSystem subParticles = sub.gameObject.AddComponent<ParticleSystem>();
 
-		EffectController bestOnly = Add<EffectController>(null, "BestOnlyEffect");
-		bestOnly.QualityRequired = QualityRequired.Best;
-		bestOnly.OnDestroy = recycle;
-
-		//特效，如同预设中所有的
+		//特效，按预设中的结构搭建
 		EffectController effect = Add<EffectController>(null, "Effect");
 		GameObject root = effect.gameObject;
 		root.transform.position = new Vector3(0, 1, 0);
@@ -96,7 +91,7 @@ public static class Program {
 		effect.QualityRequired = QualityRequired.Good;
 		effect.EffectTarget = Node("Target", null).transform;
 		effect.EffectTarget.position = new Vector3(8, 0, 6);
-		effect.OnDestroy = recycle;
+		effect.OnDestroy = e => Say("recycle callback: " + e.name);
 		ParticleSystem sparks = Add<ParticleSystem>(root, "1@Sparks");
 		sparks.gameObject.AddComponent<AudioSource>();
 		GameObject smoke = Node("2@Smoke", root);
