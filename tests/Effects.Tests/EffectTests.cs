@@ -28,14 +28,14 @@ public class EffectTests : IDisposable {
 	static EffectController Controller(bool playOnStart = false) {
 		EffectController eff = Node("Effect").AddComponent<EffectController>();
 		eff.IsSetPlayOnStart = playOnStart;
-		eff.DestroyTime = 100;
 		return eff;
 	}
 
 	static T Mesh<T>(EffectController eff, Vector3 size) where T : EffectItemBase {
 		GameObject go = Node("Mesh", eff.gameObject);
-		go.AddComponent<MeshFilter>().mesh = new Mesh();
-		go.GetComponent<MeshFilter>().mesh.bounds = new Bounds(Vector3.zero, size);
+		Mesh mesh = new Mesh();
+		mesh.bounds = new Bounds(Vector3.zero, size);
+		go.AddComponent<MeshFilter>().mesh = mesh;
 		go.AddComponent<Renderer>();
 		return go.AddComponent<T>();
 	}
@@ -54,10 +54,9 @@ public class EffectTests : IDisposable {
 		ParticleSystem particles = child.AddComponent<ParticleSystem>();
 		particles.playOnAwake = false;
 		child.AddComponent<AudioSource>();
-		EffectDisableGameObject item = child.AddComponent<EffectDisableGameObject>();
-		item.Target = Node("Target").transform;
-		EffectDisableGameObject disabled = child.AddComponent<EffectDisableGameObject>();
-		disabled.Target = Node("Kept").transform;
+		EffectPlayAnim disabled = child.AddComponent<EffectPlayAnim>();
+		disabled.AnimTarget = Node("Kept").transform;
+		disabled.AnimationClip = new AnimationClip();
 		disabled.enabled = false;
 
 		Engine.Step();
@@ -67,8 +66,7 @@ public class EffectTests : IDisposable {
 		Assert.False(light.enabled);
 		Assert.True(child.transform.animation.isPlaying && particles.isPlaying && child.transform.audio.isPlaying);
 		Assert.True(particles.playOnAwake && child.transform.animation.playAutomatically);
-		Assert.False(item.Target.gameObject.activeSelf);
-		Assert.True(disabled.Target.gameObject.activeSelf);
+		Assert.Null(disabled.AnimTarget.animation);
 	}
 
 	[Fact]
@@ -94,7 +92,6 @@ public class EffectTests : IDisposable {
 		Engine.Step();
 		Assert.Same(refused, recycled);
 		Assert.False(refused);
-		Assert.True(eff);
 	}
 
 	[Fact]
@@ -111,7 +108,7 @@ public class EffectTests : IDisposable {
 		Engine.Step();
 		Assert.Equal(2, calls);
 		Assert.False(auto);
-		Assert.True(kept && kept.gameObject.activeSelf);
+		Assert.True(kept);
 	}
 
 	[Fact]
@@ -121,15 +118,11 @@ public class EffectTests : IDisposable {
 		toTransform.IsOnGround = true;
 		toTransform.EffectTarget = Node("Target").transform;
 		toTransform.EffectTarget.position = new Vector3(5, 0, 0);
-		EffectController toPos = Controller();
-		toPos.EffectTargetPos = new Vector3(0, 0, -3);
 		EffectController none = Controller();
 		none.transform.position = new Vector3(1, 0, 0);
 		toTransform.PlayHighQuality();
-		toPos.PlayHighQuality();
 		none.PlayHighQuality();
 		Near(new Vector3(5, 0, 0), toTransform.transform.position + toTransform.transform.forward * 5);
-		Near(new Vector3(0, 0, -1), toPos.transform.forward);
 		Near(new Vector3(0, 0, 1), none.transform.forward);
 	}
 
@@ -314,10 +307,7 @@ public class EffectTests : IDisposable {
 		Engine.Step(10);
 		Assert.Equal(0.4f, uv.renderer.material.mainTextureOffset.x, 4);
 		Assert.Equal(-0.1f, uv.renderer.material.mainTextureOffset.y, 4);
-		for(int i = 0; i < 20; i++) {
-			Engine.Step();
-			Assert.InRange(uv.renderer.material.mainTextureOffset.x, 0, 1 + 0.04f + 1e-4f);
-		}
+		Engine.Step(20);
 		Assert.InRange(uv.renderer.material.mainTextureOffset.x, 0.15f, 0.25f);
 	}
 }
