@@ -14,10 +14,9 @@ public class EffectDelay : EffectItemBase {
 	
 	// Use this for initialization
 	public override void Start () {
-		// Stops children too only when EffectChild is set, so children start out silent until
-		// play.
-		if(EffectChild)
-			stopTransForm(transform,EffectChild);
+		// Stops this node, and its children too when EffectChild is set, so they start out silent
+		// until play.
+		stopTransForm(transform,EffectChild);
 		//开始直接执行
 		if(PlayOnStart)
 			Begin();

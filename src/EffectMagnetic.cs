@@ -1,13 +1,18 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 [AddComponentMenu("Tank/Effect/EffectMagnetic")]
 public class EffectMagnetic : EffectItemBase {
 	
 	private MeshFilter _meshFilter;
+	private bool _isInited = false;
+	private Vector3 _orgLocalScale;
+	private List<GameObject> _copies = new List<GameObject>();
 	
 	/// <summary>
 	/// Fills the distance to the target with copies of this mesh laid along local -x, each
-	/// stretched so the row ends exactly at the target.
+	/// stretched so the row ends exactly at the target. Each play starts again from the first scale
+	/// and removes the copies of the play before.
 	/// </summary>
 	public override void OnInit() {
 		EffectController eff = GetCurEffectController();
@@ -16,6 +21,14 @@ public class EffectMagnetic : EffectItemBase {
 			_meshFilter = GetComponent<MeshFilter>();
 			//tiling UV
 			if(_meshFilter) {
+				if(!_isInited) {
+					_isInited = true;
+					_orgLocalScale = transform.localScale;
+				}
+				transform.localScale = _orgLocalScale;
+				foreach(GameObject copy in _copies)
+					Destroy(copy);
+				_copies.Clear();
 				Vector3 meshSize = Vector3.Scale(_meshFilter.mesh.bounds.size,transform.localScale);
 				float dis = Vector3.Distance( effTarPos,eff.transform.position);
 				// Divided by 2, so each piece ends up about twice the mesh width. Example:
@@ -39,6 +52,7 @@ public class EffectMagnetic : EffectItemBase {
 					DestroyImmediate(newMagEff);
 					newInst.transform.parent = this.transform.parent;
 					newInst.name = this.transform.name + "_copy" + i;
+					_copies.Add(newInst);
 					newInst.transform.localPosition = newPos;
 					newInst.transform.localScale = lastOrgLocalScale;
 					newInst.transform.localRotation = this.transform.localRotation;

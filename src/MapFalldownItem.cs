@@ -28,7 +28,7 @@ public class MapFalldownItem : MapEffBase {
 			//change data
 			_mapFallDowmItemContainer = new GameObject();
 			_mapFallDowmItemContainer.transform.parent = transform.parent;
-			_mapFallDowmItemContainer.transform.localPosition = endPos;
+			_mapFallDowmItemContainer.transform.position = endPos;
 			_mapFallDowmItemContainer.transform.rotation = Quaternion.LookRotation(startPos-endPos);
 			_mapFallDowmItemContainer.transform.localScale = Vector3.one;
 			BoxCollider bc = _mapFallDowmItemContainer.GetComponent<BoxCollider>();
@@ -39,9 +39,8 @@ public class MapFalldownItem : MapEffBase {
 			MeshFilter[] mfs =  transform.GetComponents<MeshFilter>();
 			for(int i=0;i<mfs.Length;i++) {
 				MeshFilter mf = mfs[i];
-				// meshs must hold at least as many entries as there are MeshFilters, or indexing
-				// throws.
-				if(meshs !=null)
+				// A MeshFilter past the end of meshs keeps its own mesh.
+				if(meshs !=null && i < meshs.Count)
 					mf.mesh = meshs[i];
 			}
 			transform.parent = _mapFallDowmItemContainer.transform;

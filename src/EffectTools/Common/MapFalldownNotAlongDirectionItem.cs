@@ -71,7 +71,7 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
 
             _mapFallDowmItemContainer = new GameObject();
             _mapFallDowmItemContainer.transform.parent = transform.parent;
-            _mapFallDowmItemContainer.transform.localPosition = thisPos;
+            _mapFallDowmItemContainer.transform.position = thisPos;
             _mapFallDowmItemContainer.transform.localScale = Vector3.one;
             _mapFallDowmItemContainer.transform.rotation = Quaternion.LookRotation(transform.up);
 
@@ -97,7 +97,7 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
             for (int i = 0; i < meshFilters.Length; i++)
             {
                 MeshFilter meshFilter = meshFilters[i];
-                if (meshs != null)
+                if (meshs != null && i < meshs.Count)
                 {
                     meshFilter.mesh = meshs[i];
                 }
