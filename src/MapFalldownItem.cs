@@ -10,7 +10,7 @@ public class MapFalldownItem : MapEffBase {
 	public float FalldownSpeedPerSeccond = 90;
 	public float DestroyTimeAfterFalldown = 5;
 	private bool _isHited = false;
-	private GameObject _mapFallDowmItemContainer;
+	private GameObject _mapFallDownItemContainer;
 
 	public List<Mesh> meshs;
 
@@ -26,14 +26,14 @@ public class MapFalldownItem : MapEffBase {
 			endPos.y = 0;
 
 			//change data
-			_mapFallDowmItemContainer = new GameObject();
-			_mapFallDowmItemContainer.transform.parent = transform.parent;
-			_mapFallDowmItemContainer.transform.position = endPos;
-			_mapFallDowmItemContainer.transform.rotation = Quaternion.LookRotation(startPos-endPos);
-			_mapFallDowmItemContainer.transform.localScale = Vector3.one;
-			BoxCollider bc = _mapFallDowmItemContainer.GetComponent<BoxCollider>();
+			_mapFallDownItemContainer = new GameObject();
+			_mapFallDownItemContainer.transform.parent = transform.parent;
+			_mapFallDownItemContainer.transform.position = endPos;
+			_mapFallDownItemContainer.transform.rotation = Quaternion.LookRotation(startPos-endPos);
+			_mapFallDownItemContainer.transform.localScale = Vector3.one;
+			BoxCollider bc = _mapFallDownItemContainer.GetComponent<BoxCollider>();
 			if(!bc)
-				bc = _mapFallDowmItemContainer.AddComponent<BoxCollider>();
+				bc = _mapFallDownItemContainer.AddComponent<BoxCollider>();
 			bc.enabled = false;
 
 			MeshFilter[] mfs =  transform.GetComponents<MeshFilter>();
@@ -43,10 +43,10 @@ public class MapFalldownItem : MapEffBase {
 				if(meshs !=null && i < meshs.Count)
 					mf.mesh = meshs[i];
 			}
-			transform.parent = _mapFallDowmItemContainer.transform;
+			transform.parent = _mapFallDownItemContainer.transform;
 					
 			//调整方向做旋转
-			Quaternion toRotation = Quaternion.LookRotation(Vector3.up,-_mapFallDowmItemContainer.transform.forward);
+			Quaternion toRotation = Quaternion.LookRotation(Vector3.up,-_mapFallDownItemContainer.transform.forward);
 		
 			falldown(toRotation);
 		}
@@ -55,19 +55,19 @@ public class MapFalldownItem : MapEffBase {
 
 	void falldown(Quaternion toRotation) {
 		PlayEffect();
-		if(_mapFallDowmItemContainer) {
+		if(_mapFallDownItemContainer) {
 			// The fall runs on a MapFalldownItem on the pivot with the settings copied across,
 			// since the whole pivot turns and is later destroyed.
-			MapFalldownItem mapFallDownitem = _mapFallDowmItemContainer.GetComponent<MapFalldownItem>();
-			if(!mapFallDownitem)
-				mapFallDownitem = _mapFallDowmItemContainer.AddComponent<MapFalldownItem>();
-			mapFallDownitem.DestroyTimeAfterFalldown = DestroyTimeAfterFalldown;
-			mapFallDownitem.EffOnHitPref = EffOnHitPref;
-			mapFallDownitem.FalldownSpeedPerSeccond = FalldownSpeedPerSeccond;
-			mapFallDownitem.MapItemSoundEffMode = MapItemSoundEffMode;
+			MapFalldownItem mapFallDownItem = _mapFallDownItemContainer.GetComponent<MapFalldownItem>();
+			if(!mapFallDownItem)
+				mapFallDownItem = _mapFallDownItemContainer.AddComponent<MapFalldownItem>();
+			mapFallDownItem.DestroyTimeAfterFalldown = DestroyTimeAfterFalldown;
+			mapFallDownItem.EffOnHitPref = EffOnHitPref;
+			mapFallDownItem.FalldownSpeedPerSeccond = FalldownSpeedPerSeccond;
+			mapFallDownItem.MapItemSoundEffMode = MapItemSoundEffMode;
 			// Copies the hit flag, so the pivot's own trigger does not start a second fall.
-			mapFallDownitem._isHited = _isHited;
-			mapFallDownitem.StartCoroutine(mapFallDownitem.beginFallDown(toRotation));
+			mapFallDownItem._isHited = _isHited;
+			mapFallDownItem.StartCoroutine(mapFallDownItem.beginFallDown(toRotation));
 
 		}
 	}

@@ -56,7 +56,7 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
     public List<Mesh> meshs;
     public float FalldownSpeedPerSeccond = 90f;
     public float DestroyTimeAfterFalldown = 5f;
-    private GameObject _mapFallDowmItemContainer;
+    private GameObject _mapFallDownItemContainer;
 
     private void OnTriggerEnter(Collider c)
     {
@@ -69,26 +69,26 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
             Vector3 thisPos = collider.bounds.center;
             thisPos.y = 0;
 
-            _mapFallDowmItemContainer = new GameObject();
-            _mapFallDowmItemContainer.transform.parent = transform.parent;
-            _mapFallDowmItemContainer.transform.position = thisPos;
-            _mapFallDowmItemContainer.transform.localScale = Vector3.one;
-            _mapFallDowmItemContainer.transform.rotation = Quaternion.LookRotation(transform.up);
+            _mapFallDownItemContainer = new GameObject();
+            _mapFallDownItemContainer.transform.parent = transform.parent;
+            _mapFallDownItemContainer.transform.position = thisPos;
+            _mapFallDownItemContainer.transform.localScale = Vector3.one;
+            _mapFallDownItemContainer.transform.rotation = Quaternion.LookRotation(transform.up);
 
             Vector3 from = colliderPos - thisPos;
-            float dot = Vector3.Dot(from, _mapFallDowmItemContainer.transform.forward);
+            float dot = Vector3.Dot(from, _mapFallDownItemContainer.transform.forward);
             // Flips the facing so forward always points to the vehicle's side, making the fall
             // direction away from it.
             if (dot < 0)
             {
-                _mapFallDowmItemContainer.transform.rotation = Quaternion.LookRotation(-_mapFallDowmItemContainer.transform.forward);
+                _mapFallDownItemContainer.transform.rotation = Quaternion.LookRotation(-_mapFallDownItemContainer.transform.forward);
             }
 
 
-            BoxCollider boxCollider = _mapFallDowmItemContainer.GetComponent<BoxCollider>();
+            BoxCollider boxCollider = _mapFallDownItemContainer.GetComponent<BoxCollider>();
             if (!boxCollider)
             {
-                boxCollider = _mapFallDowmItemContainer.AddComponent<BoxCollider>();
+                boxCollider = _mapFallDownItemContainer.AddComponent<BoxCollider>();
             }
             // The container's collider stays disabled, so the falling item does not block
             // vehicles.
@@ -105,11 +105,11 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
 
             // The item is reparented so that turning the container tips it around the container's
             // origin, not its own pivot.
-            transform.parent = _mapFallDowmItemContainer.transform;
+            transform.parent = _mapFallDownItemContainer.transform;
 
             // Turns the container's forward axis to world up and points its up axis away from the
             // vehicle, so the item leans away from the hit.
-            Quaternion toRotation = Quaternion.LookRotation(Vector3.up, -_mapFallDowmItemContainer.transform.forward);
+            Quaternion toRotation = Quaternion.LookRotation(Vector3.up, -_mapFallDownItemContainer.transform.forward);
             falldown(toRotation);
         }
     }
@@ -118,12 +118,12 @@ public class MapFalldownNotAlongDirectionItem : MapEffBase
     {
         PlayEffect();
 
-        if (_mapFallDowmItemContainer)
+        if (_mapFallDownItemContainer)
         {
-            MapFalldownNotAlongDirectionItem mapItemFalldown = _mapFallDowmItemContainer.GetComponent<MapFalldownNotAlongDirectionItem>();
+            MapFalldownNotAlongDirectionItem mapItemFalldown = _mapFallDownItemContainer.GetComponent<MapFalldownNotAlongDirectionItem>();
             if (!mapItemFalldown)
             {
-                mapItemFalldown = _mapFallDowmItemContainer.AddComponent<MapFalldownNotAlongDirectionItem>();
+                mapItemFalldown = _mapFallDownItemContainer.AddComponent<MapFalldownNotAlongDirectionItem>();
             }
 
             mapItemFalldown.DestroyTimeAfterFalldown = DestroyTimeAfterFalldown;
