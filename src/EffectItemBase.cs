@@ -23,8 +23,7 @@ public class EffectItemBase : MonoBehaviour {
 	/// wins, including this object's own.
 	/// </summary>
 	public EffectController GetEffectController(Transform trans) {
-		EffectController eff = null;
-		eff = trans.GetComponent<EffectController>();
+		EffectController eff = trans.GetComponent<EffectController>();
 		if (eff == null)
 			eff = GetEffectController(trans.parent);
 		return eff;

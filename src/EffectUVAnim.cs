@@ -7,7 +7,7 @@ public class EffectUVAnim : EffectItemBase {
 	public float UVMoveSpeedX = 2f;
 	public float UVMoveSpeedY = 2f;
 	
-	private Vector2 offset = default(Vector2);
+	private Vector2 offset;
 	
 	/// <summary>
 	/// Offsets are pulled back by 1 once they pass ±1 before adding this frame's step; a whole
