@@ -40,9 +40,9 @@ public class EffectMagnetic : EffectItemBase {
 				float finalDis = meshSize.x*instCount;
 				//重新计算比例
 				float newScale = dis/finalDis;
-				Vector3 lastOrgLocalScale = this.transform.localScale;
-				lastOrgLocalScale.x*= newScale;
-				transform.localScale = lastOrgLocalScale;
+				Vector3 stretchedLocalScale = this.transform.localScale;
+				stretchedLocalScale.x*= newScale;
+				transform.localScale = stretchedLocalScale;
 				//复制出instCount个
 				for(int i=1 ;i<instCount;i++) {
 					Vector3 newPos = this.transform.localPosition + Vector3.left * meshSize.x * i  * newScale;
@@ -54,7 +54,7 @@ public class EffectMagnetic : EffectItemBase {
 					newInst.name = this.transform.name + "_copy" + i;
 					_copies.Add(newInst);
 					newInst.transform.localPosition = newPos;
-					newInst.transform.localScale = lastOrgLocalScale;
+					newInst.transform.localScale = stretchedLocalScale;
 					newInst.transform.localRotation = this.transform.localRotation;
 				}
 				
